@@ -65,6 +65,14 @@ namespace DynamikaMolekularna
         /// </summary>
         private int[] NrZLewej, NrZPrawej;
 
+        public Form1()
+        {
+            // Okno must exist before InitializeComponent, whose layout already fires
+            // pictureBox1_Resize; it reads pictureBox1's size only when it draws.
+            Okno = new TOkno(() => pictureBox1.ClientSize);
+            InitializeComponent();
+        }
+
         protected override void Dispose(bool disposing)
         {
             if(disposing)
@@ -472,6 +480,7 @@ namespace DynamikaMolekularna
             PudloK = new WK2[2];
             NrZLewej = new int[0];
             NrZPrawej = new int[0];
+            twardeKule = true;
             ZmienRozmiarTablic(10);
             SBarN.Value = V.Length;
             SBarR.Value = (int)(rf / 0.05);
@@ -480,7 +489,14 @@ namespace DynamikaMolekularna
             Okno.Skala(-1.1 * Lpol, 1.1 * Lpol,
             -1.1 * temp, 1.1 * temp);
             Okno.klotka = true;
-            twardeKule = true;
+        }
+
+        double EnergiaKinetyczna()
+        {
+            int i;
+            double E = 0.0;
+            for(i = 0; i < V.Length; ++i) E += 0.5 * Module1.sumakw(ref V[i]);
+            return E;
         }
 
         WK2 SredniaPredkosc()
@@ -753,10 +769,9 @@ namespace DynamikaMolekularna
                 x = 2.0e-3 * (Module1.rand() % 1000) - 1.0;
                 y = 2.0e-3 * (Module1.rand() % 1000) - 1.0;
                 R[i] = new WK2((Lpol - rf) * x, (Hpol - rf) * y);
-                // Here 2e-5 * (0..999) - 1 lies in about [-1, -0.98], so new balls start with
-                // velocity components close to -1 rather than random in sign.
-                x = 2.0e-5 * (Module1.rand() % 1000) - 1.0;
-                y = 2.0e-5 * (Module1.rand() % 1000) - 1.0;
+                // Velocity components are uniform in [-1, 0.998] as well.
+                x = 2.0e-3 * (Module1.rand() % 1000) - 1.0;
+                y = 2.0e-3 * (Module1.rand() % 1000) - 1.0;
                 V[i] = new WK2(x, y);
             }
             // Ak is recomputed so that the next Verlet step's Ap includes the new balls.
@@ -951,9 +966,6 @@ namespace DynamikaMolekularna
             for(i = 0; i < LiczbaPowtorzen; ++i)
             {
                 AlgorytmVerletaPredkosciowy();
-                // This advances t a second time for each step, because AlgorytmVerletaPredkosciowy
-                // already adds dt.
-                t += dt;
                 OdbijajOdScian();
                 // The edge indices must be rebuilt after the walls have wrapped positions and
                 // before the ball-to-ball pass reads them; otherwise the ghost collisions would
@@ -1026,9 +1038,9 @@ namespace DynamikaMolekularna
         {
             if(R.Length > 0)
             {
-                // Ball 0 is placed using Hpol for x and Lpol for y, and dt is set small for this
-                // shot. The next tick then recomputes dt.
-                WK2 p = new WK2(0.8 * Hpol, 0.8 * Lpol);
+                // Ball 0 is placed at (0.8 Lpol, 0.8 Hpol) inside the box, and dt is set small for
+                // this shot. The next tick then recomputes dt.
+                WK2 p = new WK2(0.8 * Lpol, 0.8 * Hpol);
                 R[0] = p;
                 WK2 x = new WK2(-2.0, 2.5);
                 V[0] = x;
