@@ -645,11 +645,14 @@ namespace DynamikaMolekularna
                 }
             }
             // dla warunków periodycznych
+            if(ukladPeriod == false)
+            {
+                return;
+            }
             for(i = 0; i < V.Length; ++i)
             {
                 // Each ball is tested against right-shifted ghost copies of the left-edge balls,
-                // so collisions across the periodic seam are found. NrZLewej is empty unless
-                // IndeksyPeriodzcynych has run, so in the closed box these loops do nothing.
+                // so collisions across the periodic seam are found. The closed box has no ghosts.
                 for(k = 0; k < DodZLew; ++k)
                 {
                     numer = NrZLewej[k];

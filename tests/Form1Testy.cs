@@ -344,6 +344,16 @@ namespace DynamikaMolekularna.Tests
             WK2 v0 = V[0];
             Wywolaj("OdbijajMiedzySoba");
             Assert.Equal(v0, V[0]);
+
+            // In the closed box, balls at opposite side walls do not meet across them.
+            double L = Pole<double>("Lpol");
+            R[0] = new WK2(L - 0.6 * rf, 0);
+            R[1] = new WK2(-L + 0.6 * rf, 0.5 * rf);
+            V[0] = new WK2(0, 1);
+            V[1] = new WK2(0, -1);
+            Krok();
+            Assert.Equal(new WK2(0, 1), V[0]);
+            Assert.Equal(new WK2(0, -1), V[1]);
         }
     }
 }
