@@ -60,7 +60,7 @@ namespace DynamikaMolekularna
         private int DodZLew, DodZPraw;
         /// <summary>
         /// NrZLewej and NrZPrawej hold indices of balls near the left and right edge, and DodZLew
-        /// and DodZPraw are their counts. They are rebuilt by IndeksyPeriodzcynych and are only
+        /// and DodZPraw are their counts. They are rebuilt by IndeksyPeriodycznych and are only
         /// meaningful while R keeps the same length.
         /// </summary>
         private int[] NrZLewej, NrZPrawej;
@@ -521,7 +521,7 @@ namespace DynamikaMolekularna
             }
         }
 
-        void IndeksyPeriodzcynych()
+        void IndeksyPeriodycznych()
         {
             int i;
             // A ball counts as near an edge within 3 rf of it. This is wider than the 2 rf contact
@@ -916,7 +916,7 @@ namespace DynamikaMolekularna
                 CTRL = Okno.ZmienPunkt(e, R);
                 if(CTRL == wejscie == true)
                 {
-                    IndeksyPeriodzcynych();
+                    IndeksyPeriodycznych();
                 }
             }
             if(CTRL == true)
@@ -940,7 +940,7 @@ namespace DynamikaMolekularna
                 ZmienRozmiarTablic(SBarN.Value);
                 int temp1 = SBarN.Value;
                 labN.Text = "N =" + temp1.ToString();
-                IndeksyPeriodzcynych();
+                IndeksyPeriodycznych();
             }
             else if(sender == SBarH)
             {
@@ -973,7 +973,7 @@ namespace DynamikaMolekularna
                 // The edge indices must be rebuilt after the walls have wrapped positions and
                 // before the ball-to-ball pass reads them; otherwise the ghost collisions would
                 // use stale neighbours.
-                IndeksyPeriodzcynych();
+                IndeksyPeriodycznych();
                 OdbijajMiedzySoba();
             }
             if(R.Length > 0)
