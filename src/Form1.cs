@@ -636,7 +636,6 @@ namespace DynamikaMolekularna
             int i, j, k;
             int numer, numer1;
             WK2 RiC = new WK2();
-            double sr = 2.0 * rf;
             for(i = 0; i < V.Length; ++i)
             {
                 for(j = i + 1; j < V.Length; ++j)
@@ -656,8 +655,7 @@ namespace DynamikaMolekularna
                 for(k = 0; k < DodZLew; ++k)
                 {
                     numer = NrZLewej[k];
-                    WK2 dodatek = new WK2(2.0 * Lpol, 0.0);
-                    RiC = R[numer] + dodatek;
+                    RiC = R[numer] + new WK2(2.0 * Lpol, 0.0);
                     OdbijanieIndywidualne(R[i], RiC, ref V[i], ref V[numer]);
                 }
             }
@@ -666,8 +664,7 @@ namespace DynamikaMolekularna
                 for(k = 0; k < DodZPraw; ++k)
                 {
                     numer1 = NrZPrawej[k];
-                    WK2 odejmij = new WK2(2.0 * Lpol, 0.0);
-                    RiC = R[numer1] - odejmij;
+                    RiC = R[numer1] - new WK2(2.0 * Lpol, 0.0);
                     OdbijanieIndywidualne(R[j], RiC, ref V[j], ref V[numer1]);
                 }
             }
@@ -710,10 +707,9 @@ namespace DynamikaMolekularna
                     // tested on the squared distance so no square root is taken for distant pairs.
                     pom = (48.0 * r6 * r6 * R8 * R8 * R1 - 24.0 * (r6 * R8 * R1)) * Rij;
                     Ak[i] += pom;
-                    WK2 odejmij = -pom;
                     // The opposite acceleration goes to j, which keeps total momentum from pair
                     // forces at zero.
-                    Ak[j] += odejmij;
+                    Ak[j] -= pom;
 
                 }
             }
@@ -816,16 +812,11 @@ namespace DynamikaMolekularna
                 }
                 Okno.Kopiuj();
             }
-            System.Drawing.Color temp1 = System.Drawing.Color.Blue;
-            Okno.pen.Color = temp1;
-            WK2 p = new WK2(-Lpol, -Hpol);
-            PudloP[0] = p;
-            WK2 q = new WK2(-Lpol, Hpol);
-            PudloK[0] = q;
-            WK2 r = new WK2(Lpol, -Hpol);
-            PudloP[1] = r;
-            WK2 s = new WK2(Lpol, Hpol);
-            PudloK[1] = s;
+            Okno.pen.Color = System.Drawing.Color.Blue;
+            PudloP[0] = new WK2(-Lpol, -Hpol);
+            PudloK[0] = new WK2(-Lpol, Hpol);
+            PudloP[1] = new WK2(Lpol, -Hpol);
+            PudloK[1] = new WK2(Lpol, Hpol);
             if(ukladPeriod == true)
             {
                 Okno.pen.DashStyle = DashStyle.DashDotDot;
@@ -843,20 +834,15 @@ namespace DynamikaMolekularna
             }
             else
             {
-                WK2 e1 = new WK2(-Lpol, -Hpol);
-                PudloP[0] = e1;
-                WK2 f = new WK2(Lpol, -Hpol);
-                PudloK[0] = f;
-                WK2 g = new WK2(-Lpol, Hpol);
-                PudloP[1] = g;
-                WK2 z = new WK2(Lpol, Hpol);
-                PudloK[1] = z;
+                PudloP[0] = new WK2(-Lpol, -Hpol);
+                PudloK[0] = new WK2(Lpol, -Hpol);
+                PudloP[1] = new WK2(-Lpol, Hpol);
+                PudloK[1] = new WK2(Lpol, Hpol);
                 Okno.LiniePK(PudloP, PudloK);
             }
             // The radius is converted to pixels as the screen distance from x = 0 to x = rf.
             Okno.promien = Okno.ex(rf) - Okno.ex(0);
-            System.Drawing.Color temp = System.Drawing.Color.Black;
-            Okno.pen.Color = temp;
+            Okno.pen.Color = System.Drawing.Color.Black;
             Okno.DrawPunkty(R);
             // DODATKOWE KOPIE KUL
             if(ukladPeriod == true)
@@ -866,30 +852,23 @@ namespace DynamikaMolekularna
                 pom = new WK2[NrZLewej.Length];
                 for(i = 0; i < NrZLewej.Length; ++i)
                 {
-                    WK2 x = new WK2(2.0 * Lpol, 0.0);
-                    WK2 y = R[NrZLewej[i]] + x;
-                    pom[i] = y;
+                    pom[i] = R[NrZLewej[i]] + new WK2(2.0 * Lpol, 0.0);
                 }
                 pom1 = new WK2[NrZPrawej.Length];
                 for(i = 0; i < NrZPrawej.Length; ++i)
                 {
-                    WK2 x = new WK2(2.0 * Lpol, 0.0);
-                    WK2 y = R[NrZPrawej[i]] - x;
-                    pom1[i] = y;
+                    pom1[i] = R[NrZPrawej[i]] - new WK2(2.0 * Lpol, 0.0);
                 }
                 Okno.pen.DashStyle = DashStyle.DashDotDot;
                 Okno.DrawPunkty(pom);
-                pom = null;
                 Okno.DrawPunkty(pom1);
-                pom1 = null;
             }
         }
 
         private void pictureBox1_Resize(object sender, System.EventArgs e)
         {
             toolStripStatusLabel1.Text = "rozmiar = ( " + this.Width.ToString() + "; " + this.Height.ToString() + ")";
-            System.Drawing.Color temp1 = System.Drawing.Color.White;
-            Okno.GraphicsBMP().Clear(temp1);
+            Okno.GraphicsBMP().Clear(System.Drawing.Color.White);
             pictureBox1.Invalidate();
         }
 
@@ -902,11 +881,10 @@ namespace DynamikaMolekularna
 
         private void pictureBox1_MouseMove(object sender, System.Windows.Forms.MouseEventArgs e) // MOUSE MOVE
         {
-            bool wejscie = true;
             // Ctrl with the left button rescales the view; otherwise a drag moves the grabbed
             // ball. After a ball is moved, the edge indices are rebuilt.
-            bool CTRL = ((e.Button == MouseButtons.Left)
-            && (Keys.Control == ModifierKeys)) ? true : false;
+            bool CTRL = (e.Button == MouseButtons.Left)
+            && (Keys.Control == ModifierKeys);
             if(CTRL == true)
             {
                 Okno.SkalaMouse(e.X, e.Y, 2);
@@ -914,7 +892,7 @@ namespace DynamikaMolekularna
             if(CTRL == false)
             {
                 CTRL = Okno.ZmienPunkt(e, R);
-                if(CTRL == wejscie == true)
+                if(CTRL == true)
                 {
                     IndeksyPeriodycznych();
                 }
@@ -927,38 +905,32 @@ namespace DynamikaMolekularna
 
         private void button1_Click(object sender, System.EventArgs e) //BUTTON1 
         {
-            Form2 okno = null;
-            okno = new Form2();
+            Form2 okno = new Form2();
             okno.ShowDialog();
         }
 
         private void SBarAll_Scroll(object sender, System.Windows.Forms.ScrollEventArgs e) // HScrollBar Scroll  
         {
-            double temp;
             if(sender == SBarN)
             {
                 ZmienRozmiarTablic(SBarN.Value);
-                int temp1 = SBarN.Value;
-                labN.Text = "N =" + temp1.ToString();
+                labN.Text = "N =" + SBarN.Value.ToString();
                 IndeksyPeriodycznych();
             }
             else if(sender == SBarH)
             {
                 Hpol = 0.3 * SBarH.Value;
-                double temp2 = Hpol * 2.0;
-                labH.Text = "H =" + temp2.ToString();
+                labH.Text = "H =" + (Hpol * 2.0).ToString();
             }
             else if(sender == SBarL)
             {
                 Lpol = 0.4 * SBarL.Value;
-                double temp3 = Lpol * 2.0;
-                labL.Text = "L =" + temp3.ToString();
+                labL.Text = "L =" + (Lpol * 2.0).ToString();
             }
             else if(sender == SBarR)
             {
                 rf = 0.05 * SBarR.Value;
-                temp = rf;
-                labR.Text = "R =" + temp.ToString();
+                labR.Text = "R =" + rf.ToString();
             }
             pictureBox1.Invalidate();
         }
@@ -992,16 +964,14 @@ namespace DynamikaMolekularna
                 // cancel to 0.9975.
                 for(i = 0; i < V.Length; ++i)
                 {
-                    WK2 y = 0.95 * V[i];
-                    V[i] = y;
+                    V[i] = 0.95 * V[i];
                 }
             }
             if(chBoxGrzanie.Checked == true)
             {
                 for(i = 0; i < V.Length; ++i)
                 {
-                    WK2 y = 1.05 * V[i];
-                    V[i] = y;
+                    V[i] = 1.05 * V[i];
                 }
             }
             if(ukladPeriod == true)
@@ -1043,10 +1013,8 @@ namespace DynamikaMolekularna
             {
                 // Ball 0 is placed at (0.8 Lpol, 0.8 Hpol) inside the box, and dt is set small for
                 // this shot. The next tick then recomputes dt.
-                WK2 p = new WK2(0.8 * Lpol, 0.8 * Hpol);
-                R[0] = p;
-                WK2 x = new WK2(-2.0, 2.5);
-                V[0] = x;
+                R[0] = new WK2(0.8 * Lpol, 0.8 * Hpol);
+                V[0] = new WK2(-2.0, 2.5);
                 dt = 5.0e-5;
             }
         }
@@ -1058,8 +1026,7 @@ namespace DynamikaMolekularna
 
         private void button3_Click(object sender, System.EventArgs e) // BUTTON 3
         {
-            System.Drawing.Color temp = System.Drawing.Color.White;
-            Okno.GraphicsBMP().Clear(temp);
+            Okno.GraphicsBMP().Clear(System.Drawing.Color.White);
             pictureBox1.Invalidate();
         }
     }
