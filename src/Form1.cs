@@ -41,8 +41,8 @@ namespace DynamikaMolekularna
         private System.Windows.Forms.CheckBox checkBox3;
 
         /// <summary>
-        /// Okno is only assigned in this file's shown code by reads; it must be non-null before
-        /// Form1_Load and Dispose, both of which dereference it.
+        /// Okno is created in the constructor, before Form1_Load and Dispose, both of which
+        /// dereference it.
         /// </summary>
         private readonly TOkno Okno;
         private WK2 Fg;
